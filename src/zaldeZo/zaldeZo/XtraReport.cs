@@ -1,0 +1,155 @@
+using System;
+using System.Linq;
+using System.Text;
+using DevExpress.XtraReports.UI;
+using System.IO;
+
+namespace zaldeZo
+{
+    public class XtraReport
+    {
+
+        public static void ExportarAPDF(byte[] Plantilla,object Datos,string FicheroPDF)
+        {
+            string archivo = Encoding.UTF8.GetString(Plantilla);
+            DevExpress.XtraReports.UI.XtraReport informe;
+            using (StreamWriter oMem = new System.IO.StreamWriter(new MemoryStream()))
+            {
+                oMem.Write(archivo);
+                oMem.Flush();
+                informe = DevExpress.XtraReports.UI.XtraReport.FromStream(oMem.BaseStream, true);
+            }
+            try
+            {
+                var  xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                              where p.Name == "Fecha"
+                              select p;
+                var Parametro = xx.First();
+                Parametro.Value = DateTime.Now;
+                Parametro.Visible = false;
+            }
+            catch (Exception ex)
+            {
+                Exception exx = ex;
+            }
+            informe.DataSource = Datos;
+            informe.CreateDocument();
+            informe.ExportToPdf(FicheroPDF);
+        }
+        public static void ExportarAxls(byte[] Plantilla, object Datos, string Ficheroxls)
+        {
+            string archivo = Encoding.UTF8.GetString(Plantilla);
+            DevExpress.XtraReports.UI.XtraReport informe;
+            using (StreamWriter oMem = new System.IO.StreamWriter(new MemoryStream()))
+            {
+                oMem.Write(archivo);
+                oMem.Flush();
+                informe = DevExpress.XtraReports.UI.XtraReport.FromStream(oMem.BaseStream, true);
+            }
+            
+            try
+            {
+                var xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                         where p.Name == "Fecha"
+                         select p;
+                var Parametro = xx.First();
+                Parametro.Value = DateTime.Now;
+                Parametro.Visible = false;
+            }
+            catch (Exception ex)
+            {
+                Exception exx = ex;
+            }
+
+            informe.DataSource = Datos;
+            informe.CreateDocument();
+            informe.ExportToXls(Ficheroxls);
+        }
+        public static void ExportarAxlsx(byte[] Plantilla, object Datos, string Ficheroxlsx)
+        {
+            string archivo = Encoding.UTF8.GetString(Plantilla);
+            DevExpress.XtraReports.UI.XtraReport informe;
+            using (StreamWriter oMem = new System.IO.StreamWriter(new MemoryStream()))
+            {
+                oMem.Write(archivo);
+                oMem.Flush();
+                informe = DevExpress.XtraReports.UI.XtraReport.FromStream(oMem.BaseStream, true);
+            }
+            try
+            {
+                var xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                         where p.Name == "Fecha"
+                         select p;
+                var Parametro = xx.First();
+                Parametro.Value = DateTime.Now;
+                Parametro.Visible = false;
+            }
+            catch (Exception ex)
+            {
+                Exception exx = ex;
+            }
+
+            informe.DataSource = Datos;
+            informe.CreateDocument();
+            informe.ExportToXlsx(Ficheroxlsx);
+        }
+        public static void ExportarAcsv(byte[] Plantilla, object Datos, string Ficherocsv)
+        {
+            string archivo = Encoding.UTF8.GetString(Plantilla);
+            DevExpress.XtraReports.UI.XtraReport informe;
+            using (StreamWriter oMem = new System.IO.StreamWriter(new MemoryStream()))
+            {
+                oMem.Write(archivo);
+                oMem.Flush();
+                informe = DevExpress.XtraReports.UI.XtraReport.FromStream(oMem.BaseStream, true);
+            }
+            try
+            {
+                var xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                         where p.Name == "Fecha"
+                         select p;
+                var Parametro = xx.First();
+                Parametro.Value = DateTime.Now;
+                Parametro.Visible = false;
+            }
+            catch (Exception ex)
+            {
+                Exception exx = ex;
+            }
+
+            informe.DataSource = Datos;
+            informe.CreateDocument();
+            informe.ExportToCsv(Ficherocsv);
+        }
+
+        public static MemoryStream ExportarAPDF(byte[] Plantilla, object Datos)
+        {
+            string archivo = Encoding.UTF8.GetString(Plantilla);
+            DevExpress.XtraReports.UI.XtraReport informe;
+            using (StreamWriter oMem = new System.IO.StreamWriter(new MemoryStream()))
+            {
+                oMem.Write(archivo);
+                oMem.Flush();
+                informe = DevExpress.XtraReports.UI.XtraReport.FromStream(oMem.BaseStream, true);
+            }
+            try
+            {
+                var xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                         where p.Name == "Fecha"
+                         select p;
+                var Parametro = xx.First();
+                Parametro.Value = DateTime.Now;
+                Parametro.Visible = false;
+            }
+            catch (Exception ex)
+            {
+                Exception exx = ex;
+            }
+            informe.DataSource = Datos;
+            informe.CreateDocument();
+            MemoryStream Flujo = new MemoryStream();
+            informe.ExportToPdf(Flujo);
+            return Flujo;
+        }
+    }
+}
