@@ -773,7 +773,7 @@ namespace zaldeZo
 
                     stamper.FormFlattening = Aplanar;
                     stamper.Close();
-                    OutputStream[i] = m1;
+                    OutputStream[i] = new MemoryStream(m1.ToArray());
                 }
 
                 if (Valores.Rows.Count == 1)

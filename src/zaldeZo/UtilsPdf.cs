@@ -42,7 +42,7 @@ namespace zaldeZo
                 var archiveItem = new ArchiveItem();
                 if (zFichero.FindFirst("*.*", ref archiveItem))
                 {
-                    Visualizar = RutaTmp + @"\" + Path.GetFileName(archiveItem.FileName);
+                    Visualizar = Path.Combine(RutaTmp, Path.GetFileName(archiveItem.FileName));
                     do
                     {
                         if (!QuedaDentro(RutaTmp, Path.Combine(archiveItem.StoredPath ?? "", archiveItem.FileName)))
