@@ -54,17 +54,32 @@ namespace iTextSharp.text.pdf
         public const char PDF_VERSION_1_3 = '3';
         public const int ALLOW_PRINTING = L.PdfWriter.ALLOW_PRINTING;
         internal readonly L.PdfWriter I;
-        internal PdfWriter(L.PdfWriter i) { I = i; }
-        public static PdfWriter GetInstance(Document documento, Stream destino) => new PdfWriter(L.PdfWriter.GetInstance(documento.I, destino));
+        internal readonly Stream Flujo;
+        internal PdfStamper Stamper;
+        internal PdfWriter(L.PdfWriter i, Document documento, Stream flujo)
+        {
+            I = i;
+            Flujo = flujo;
+            if (documento != null) documento.Escritor = this;
+        }
+        public static PdfWriter GetInstance(Document documento, Stream destino) => new PdfWriter(L.PdfWriter.GetInstance(documento.I, destino), documento, destino);
         public PdfContentByte DirectContent => new PdfContentByte(I.DirectContent);
-        public void SetPdfVersion(char version) => I.PdfVersion = version;
-        public bool CloseStream { get => I.CloseStream; set => I.CloseStream = value; }
+
+        /// <summary>La versión del PDF; en un stamper se escribe en la cabecera al cerrar.</summary>
+        public void SetPdfVersion(char version)
+        {
+            if (Stamper != null) Stamper.Version = version;
+            else I.PdfVersion = version;
+        }
+
+        /// <summary>Si al cerrar el documento se cierra también su flujo.</summary>
+        public bool CloseStream { get; set; } = true;
         public PdfImportedPage GetImportedPage(PdfReader reader, int pagina) => new PdfImportedPage(I.GetImportedPage(reader.I, pagina));
     }
 
     public class PdfCopy : PdfWriter
     {
-        public PdfCopy(Document documento, Stream destino) : base(new L.PdfCopy(documento.I, destino)) { }
+        public PdfCopy(Document documento, Stream destino) : base(new L.PdfCopy(documento.I, destino), documento, destino) { }
         public new PdfImportedPage GetImportedPage(PdfReader reader, int pagina) => new PdfImportedPage(((L.PdfCopy)I).GetImportedPage(reader.I, pagina));
         public void AddPage(PdfImportedPage pagina) => ((L.PdfCopy)I).AddPage(pagina.I);
 
@@ -91,13 +106,22 @@ namespace iTextSharp.text.pdf
     public class PdfStamper
     {
         internal readonly L.PdfStamper I;
+        internal char Version;
+        private readonly Stream destino;
+        private readonly long inicio;
         private bool cerrado;
-        private PdfStamper(L.PdfStamper i) { I = i; }
-        public PdfStamper(PdfReader reader, Stream destino) : this(new L.PdfStamper(reader.I, destino)) { }
+        private PdfStamper(long inicio, Stream destino, L.PdfStamper i)
+        {
+            I = i;
+            this.destino = destino;
+            this.inicio = inicio;
+        }
+        public PdfStamper(PdfReader reader, Stream destino) : this(destino.CanSeek ? destino.Position : 0, destino, new L.PdfStamper(reader.I, destino)) { }
+        /// <summary>Prepara la firma; el temporal se guarda en memoria, no en rutaTmp.</summary>
         public static PdfStamper CreateSignature(PdfReader reader, Stream destino, char version, string rutaTmp, bool añadir)
-            => new PdfStamper(L.PdfStamper.CreateSignature(reader.I, destino, version, rutaTmp, añadir));
+            => new PdfStamper(0, destino, L.PdfStamper.CreateSignature(reader.I, destino, version, null, añadir));
 
-        public PdfWriter Writer => new PdfWriter(I.Writer);
+        public PdfWriter Writer => new PdfWriter(I.Writer, null, null) { Stamper = this };
         public AcroFields AcroFields => new AcroFields(I.AcroFields);
         public bool FormFlattening { set => I.FormFlattening = value; }
 
@@ -110,12 +134,22 @@ namespace iTextSharp.text.pdf
         public void Close()
         {
             if (cerrado) return;
-            cerrado = true;
             if (MoreInfo != null) I.MoreInfo = new NullValueDictionary<string, string>(MoreInfo);
             I.Close();
+            Termina();
         }
 
-        internal void MarcaCerrado() => cerrado = true;
+        /// <summary>Tras cerrar, escribe la versión pedida en la cabecera y cierra el flujo, como iText 5.</summary>
+        internal void Termina()
+        {
+            cerrado = true;
+            if (Version != '\0')
+            {
+                destino.Position = inicio + "%PDF-1.".Length;
+                destino.WriteByte((byte)Version);
+            }
+            destino.Close();
+        }
     }
 
     public class PdfSignatureAppearance
@@ -194,7 +228,8 @@ namespace iTextSharp.text.pdf.security
     {
         internal readonly L.PdfPkcs7 I;
         internal PdfPKCS7(L.PdfPkcs7 i) { I = i; }
-        public string SignName => I.SignName;
+        /// <summary>El firmante: el /Name de la firma o, si no lo tiene, el CN de su certificado.</summary>
+        public string SignName => I.SignName ?? I.SigningCertificate?.SubjectDN.GetValueList(Org.BouncyCastle.Asn1.X509.X509Name.CN).FirstOrDefault();
     }
 
     public interface IExternalSignature
@@ -220,9 +255,9 @@ namespace iTextSharp.text.pdf.security
         public static void SignDetached(PdfSignatureAppearance apariencia, IExternalSignature firma, ICollection<Org.BouncyCastle.X509.X509Certificate> cadena,
             ICollection<object> crl, object ocsp, object tsa, int tamañoEstimado, CryptoStandard estandar)
         {
-            apariencia.Stamper.MarcaCerrado();
             S.MakeSignature.SignDetached(apariencia.I, new Firma(firma), cadena, null, null, null, tamañoEstimado,
                 estandar == CryptoStandard.CMS ? S.CryptoStandard.Cms : S.CryptoStandard.Cades);
+            apariencia.Stamper.Termina();
         }
 
         private class Firma : S.IExternalSignature

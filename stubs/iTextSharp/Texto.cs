@@ -1,6 +1,7 @@
 // Stand-in for iTextSharp 5 (namespace iTextSharp.text), which no registry serves.
 // Only the members zaldeZo's PdfTools calls; each hands on to iTextSharp.LGPLv2.Core (extern alias lgpl).
 extern alias lgpl;
+using iTextSharp.text.pdf;
 using L = lgpl::iTextSharp.text;
 
 namespace iTextSharp.text
@@ -19,11 +20,17 @@ namespace iTextSharp.text
     public class Document
     {
         internal readonly L.Document I;
+        internal PdfWriter Escritor;
         public Document() { I = new L.Document(); }
         public Document(Rectangle tamaño) { I = new L.Document(tamaño.I); }
         public Document(Rectangle tamaño, float izquierda, float derecha, float arriba, float abajo) { I = new L.Document(tamaño.I, izquierda, derecha, arriba, abajo); }
         public void Open() => I.Open();
-        public void Close() => I.Close();
+        /// <summary>Cierra el documento y, salvo CloseStream falso, el flujo de su escritor.</summary>
+        public void Close()
+        {
+            I.Close();
+            if (Escritor != null && Escritor.CloseStream) Escritor.Flujo.Close();
+        }
         public bool NewPage() => I.NewPage();
         public bool SetPageSize(Rectangle tamaño) => I.SetPageSize(tamaño.I);
         public bool Add(IElement elemento) => I.Add(elemento is Chapter c ? (L.IElement)c.I : ((Image)elemento).I);
