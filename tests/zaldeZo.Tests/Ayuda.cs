@@ -67,7 +67,7 @@ namespace zaldeZo.Tests
         }
 
         /// <summary>El texto de un PDF, por pdftotext.</summary>
-        internal static string Texto(string pdf) => Ejecuta("pdftotext", "\"" + pdf + "\" -");
+        internal static string Texto(string pdf) => Ejecuta("pdftotext", "-layout \"" + pdf + "\" -");
 
         internal static string Texto(byte[] pdf, string carpeta)
         {
@@ -75,5 +75,30 @@ namespace zaldeZo.Tests
             File.WriteAllBytes(ruta, pdf);
             return Texto(ruta);
         }
+
+        /// <summary>Un zip con las entradas dadas (nombre, contenido).</summary>
+        internal static byte[] Zip(params string[] entradas)
+        {
+            var flujo = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(flujo, System.IO.Compression.ZipArchiveMode.Create, true))
+                for (int i = 0; i < entradas.Length; i += 2)
+                    using (var escritor = new StreamWriter(zip.CreateEntry(entradas[i]).Open()))
+                        escritor.Write(entradas[i + 1]);
+            return flujo.ToArray();
+        }
+
+        internal const string W = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+
+        /// <summary>Un DOCX mínimo con los párrafos dados (XML de w:p).</summary>
+        internal static byte[] Docx(string parrafos) => Zip(
+            "[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/></Types>",
+            "_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>",
+            "word/document.xml", "<w:document xmlns:w=\"" + W + "\"><w:body>" + parrafos + "<w:sectPr/></w:body></w:document>");
+
+        /// <summary>Un ODT mínimo con un párrafo.</summary>
+        internal static byte[] Odt(string texto) => Zip(
+            "mimetype", "application/vnd.oasis.opendocument.text",
+            "META-INF/manifest.xml", "<manifest:manifest xmlns:manifest=\"urn:oasis:names:tc:opendocument:xmlns:manifest:1.0\" manifest:version=\"1.2\"><manifest:file-entry manifest:full-path=\"/\" manifest:media-type=\"application/vnd.oasis.opendocument.text\"/><manifest:file-entry manifest:full-path=\"content.xml\" manifest:media-type=\"text/xml\"/></manifest:manifest>",
+            "content.xml", "<office:document-content xmlns:office=\"urn:oasis:names:tc:opendocument:xmlns:office:1.0\" xmlns:text=\"urn:oasis:names:tc:opendocument:xmlns:text:1.0\" office:version=\"1.2\"><office:body><office:text><text:p>" + texto + "</text:p></office:text></office:body></office:document-content>");
     }
 }
