@@ -54,7 +54,7 @@ namespace zaldeZo
                 }
                 zFichero.CloseArchive();
                 zFichero.Dispose();
-                Process.Start(Visualizar);
+                Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + Visualizar + "\"") : new ProcessStartInfo(Visualizar));
             }
             catch (Exception ex)
             {
