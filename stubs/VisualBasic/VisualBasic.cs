@@ -10,9 +10,9 @@ using System.Windows.Forms;
 namespace Microsoft.VisualBasic
 {
     [Flags]
-    public enum MsgBoxStyle { OkOnly = 0, YesNo = 4, Critical = 16, Question = 32, Exclamation = 48 }
+    public enum MsgBoxStyle { YesNo = 4, Critical = 16, Question = 32, Exclamation = 48 }
 
-    public enum MsgBoxResult { Yes = 6, No = 7 }
+    public enum MsgBoxResult { No = 7 }
 
     public enum OpenMode { Input = 1 }
 
@@ -23,7 +23,7 @@ namespace Microsoft.VisualBasic
     public static class Interaction
     {
         /// <summary>Muestra un mensaje con los botones e icono del estilo y devuelve el botón pulsado.</summary>
-        public static MsgBoxResult MsgBox(object Prompt, MsgBoxStyle Buttons = MsgBoxStyle.OkOnly, object Title = null)
+        public static MsgBoxResult MsgBox(object Prompt, MsgBoxStyle Buttons, object Title)
         {
             return (MsgBoxResult)MessageBox.Show(Convert.ToString(Prompt), Convert.ToString(Title),
                 (MessageBoxButtons)((int)Buttons & 0xF), (MessageBoxIcon)((int)Buttons & 0x70));

@@ -53,6 +53,18 @@ namespace zaldeZo.Tests
             return ruta;
         }
 
+        /// <summary>Tres registros con Nombre y Ciudad.</summary>
+        internal static System.Data.DataTable Tabla()
+        {
+            var tabla = new System.Data.DataTable();
+            tabla.Columns.Add("Nombre");
+            tabla.Columns.Add("Ciudad");
+            tabla.Rows.Add("Ana", "Soria");
+            tabla.Rows.Add("Luis", "Lugo");
+            tabla.Rows.Add("Eva", "Jaca");
+            return tabla;
+        }
+
         internal static P.PdfReader Lee(string ruta) => new P.PdfReader(ruta);
 
         internal static string Ejecuta(string programa, string argumentos)

@@ -1,4 +1,3 @@
-using System.Data;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -18,17 +17,6 @@ namespace zaldeZo.Tests
             + "<w:r><w:t xml:space=\"preserve\"> de </w:t></w:r><w:r><w:fldChar w:fldCharType=\"begin\"/></w:r><w:r><w:instrText xml:space=\"preserve\"> MERGEFIELD  Ciudad </w:instrText></w:r>"
             + "<w:r><w:fldChar w:fldCharType=\"separate\"/></w:r><w:r><w:t>«Ciudad»</w:t></w:r><w:r><w:fldChar w:fldCharType=\"end\"/></w:r></w:p>");
 
-        private static DataTable Tabla()
-        {
-            var tabla = new DataTable();
-            tabla.Columns.Add("Nombre");
-            tabla.Columns.Add("Ciudad");
-            tabla.Rows.Add("Ana", "Soria");
-            tabla.Rows.Add("Luis", "Lugo");
-            tabla.Rows.Add("Eva", "Jaca");
-            return tabla;
-        }
-
         /// <summary>Los párrafos de texto del DOCX y cuántas secciones tiene.</summary>
         private static (string[] Parrafos, int Secciones) Lee(byte[] docx)
         {
@@ -46,21 +34,21 @@ namespace zaldeZo.Tests
         [Fact]
         public void CombinaDocx_UnaSeccionPorRegistroEnDocxYTodosEnOrdenEnPdf()
         {
-            var docx = Lee(Utilidades.Docx.CombinaDocx(Tabla(), Plantilla, false));
+            var docx = Lee(Utilidades.Docx.CombinaDocx(Ayuda.Tabla(), Plantilla, false));
             Assert.Equal(new[] { "Hola Ana de Soria", "Hola Luis de Lugo", "Hola Eva de Jaca" }, docx.Parrafos);
             Assert.Equal(3, docx.Secciones);
-            Assert.Equal("Hola Ana de Soria Hola Luis de Lugo Hola Eva de Jaca", Texto(Utilidades.Docx.CombinaDocx(Tabla(), Plantilla, true, 2)));
+            Assert.Equal("Hola Ana de Soria Hola Luis de Lugo Hola Eva de Jaca", Texto(Utilidades.Docx.CombinaDocx(Ayuda.Tabla(), Plantilla, true, 2)));
         }
 
         [Fact]
         public void CombinaDocxStreamYCombinar_CombinanEnFlujoYPorRango()
         {
-            var docx = (MemoryStream)Utilidades.Docx.CombinaDocxStream(Tabla(), Plantilla, false);
+            var docx = (MemoryStream)Utilidades.Docx.CombinaDocxStream(Ayuda.Tabla(), Plantilla, false);
             Assert.Equal(3, Lee(docx.ToArray()).Parrafos.Length);
-            var pdf = (MemoryStream)Utilidades.Docx.CombinaDocxStream(Tabla(), Plantilla, true);
+            var pdf = (MemoryStream)Utilidades.Docx.CombinaDocxStream(Ayuda.Tabla(), Plantilla, true);
             Assert.Equal("Hola Ana de Soria Hola Luis de Lugo Hola Eva de Jaca", Texto(pdf.ToArray()));
             Stream destino = new MemoryStream();
-            Utilidades.Docx.Combinar(new MemoryStream(Plantilla), Tabla(), ref destino, 1, 1, DocumentFormat.OpenXml);
+            Utilidades.Docx.Combinar(new MemoryStream(Plantilla), Ayuda.Tabla(), ref destino, 1, 1, DocumentFormat.OpenXml);
             Assert.Equal(new[] { "Hola Luis de Lugo" }, Lee(((MemoryStream)destino).ToArray()).Parrafos);
         }
 

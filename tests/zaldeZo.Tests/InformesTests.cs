@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -23,17 +22,6 @@ namespace zaldeZo.Tests
             + "<Item3 ControlType=\"DetailBand\"><Controls>" + Etiqueta("Nombre") + Etiqueta("Ciudad") + "</Controls></Item3>"
             + "<Item4 ControlType=\"ReportFooterBand\"><Controls><Item1 ControlType=\"XRLabel\" Text=\"Fin\" /></Controls></Item4></Bands></XtraReportsLayoutSerializer>");
 
-        private static DataTable Tabla()
-        {
-            var tabla = new DataTable();
-            tabla.Columns.Add("Nombre");
-            tabla.Columns.Add("Ciudad");
-            tabla.Rows.Add("Ana", "Soria");
-            tabla.Rows.Add("Luis", "Lugo");
-            tabla.Rows.Add("Eva", "Jaca");
-            return tabla;
-        }
-
         private static string Palabras(string texto) => string.Join(" ", texto.Split(new[] { ' ', ',', '\r', '\n', '\f' }, StringSplitOptions.RemoveEmptyEntries));
 
         private static string Hoja(string fichero)
@@ -47,11 +35,11 @@ namespace zaldeZo.Tests
         {
             var d = Diseño(true);
             string pdf = Path.Combine(carpeta, "i.pdf"), xls = Path.Combine(carpeta, "i.xls"), xlsx = Path.Combine(carpeta, "i.xlsx"), csv = Path.Combine(carpeta, "i.csv");
-            XtraReport.ExportarAPDF(d, Tabla(), pdf);
-            XtraReport.ExportarAxls(d, Tabla(), xls);
-            XtraReport.ExportarAxlsx(d, Tabla(), xlsx);
-            XtraReport.ExportarAcsv(d, Tabla(), csv);
-            var salidas = new[] { Ayuda.Texto(pdf), Ayuda.Texto(XtraReport.ExportarAPDF(d, Tabla()).ToArray(), carpeta), File.ReadAllText(csv) }.Select(Palabras)
+            XtraReport.ExportarAPDF(d, Ayuda.Tabla(), pdf);
+            XtraReport.ExportarAxls(d, Ayuda.Tabla(), xls);
+            XtraReport.ExportarAxlsx(d, Ayuda.Tabla(), xlsx);
+            XtraReport.ExportarAcsv(d, Ayuda.Tabla(), csv);
+            var salidas = new[] { Ayuda.Texto(pdf), Ayuda.Texto(XtraReport.ExportarAPDF(d, Ayuda.Tabla()).ToArray(), carpeta), File.ReadAllText(csv) }.Select(Palabras)
                 .Concat(new[] { Hoja(xls), Hoja(xlsx) });
             foreach (var salida in salidas)
                 Assert.Matches("^Listado de clientes " + Regex.Escape(DateTime.Today.ToShortDateString()) + " .* Ana Soria Luis Lugo Eva Jaca Fin$", salida);
