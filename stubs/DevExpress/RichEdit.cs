@@ -125,19 +125,23 @@ namespace DevExpress.XtraRichEdit
                 if (campo != null)
                     simple.ReplaceWith(Texto(simple.Descendants(w + "rPr").FirstOrDefault(), fila[campo]));
             }
-            foreach (var inicio in contenido.Descendants(w + "fldChar").Where(f => (string)f.Attribute(w + "fldCharType") == "begin").ToList())
+            foreach (var inicio in contenido.Descendants(w + "r").Where(r => Marca(r, "begin")).ToList())
             {
-                var runs = new[] { inicio.Parent }.Concat(inicio.Parent.ElementsAfterSelf(w + "r")).ToList();
-                int fin = runs.FindIndex(r => r.Elements(w + "fldChar").Any(f => (string)f.Attribute(w + "fldCharType") == "end"));
+                var runs = new[] { inicio }.Concat(inicio.ElementsAfterSelf(w + "r")).ToList();
+                int fin = runs.FindIndex(r => Marca(r, "end"));
                 if (fin < 0) continue;
                 runs = runs.Take(fin + 1).ToList();
                 string campo = NombreCampo(string.Concat(runs.SelectMany(r => r.Elements(w + "instrText")).Select(t => t.Value)), fila);
                 if (campo == null) continue;
-                var resultado = runs.SkipWhile(r => !r.Elements(w + "fldChar").Any(f => (string)f.Attribute(w + "fldCharType") == "separate")).Skip(1).FirstOrDefault();
+                var resultado = runs.SkipWhile(r => !Marca(r, "separate")).Skip(1).FirstOrDefault();
                 runs[0].AddBeforeSelf(Texto(resultado?.Element(w + "rPr"), fila[campo]));
                 foreach (var r in runs) r.Remove();
             }
         }
+
+        /// <summary>Si el run lleva la marca de campo complejo de ese tipo (begin, separate, end).</summary>
+        private static bool Marca(XElement run, string tipo)
+            => run.Elements(w + "fldChar").Any(f => (string)f.Attribute(w + "fldCharType") == tipo);
 
         private static string NombreCampo(string instruccion, DataRow fila)
         {

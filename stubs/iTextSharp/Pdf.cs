@@ -80,7 +80,6 @@ namespace iTextSharp.text.pdf
     public class PdfCopy : PdfWriter
     {
         public PdfCopy(Document documento, Stream destino) : base(new L.PdfCopy(documento.I, destino), documento, destino) { }
-        public new PdfImportedPage GetImportedPage(PdfReader reader, int pagina) => new PdfImportedPage(((L.PdfCopy)I).GetImportedPage(reader.I, pagina));
         public void AddPage(PdfImportedPage pagina) => ((L.PdfCopy)I).AddPage(pagina.I);
 
         /// <summary>Los marcadores del documento, con la estructura de SimpleBookmark.</summary>
