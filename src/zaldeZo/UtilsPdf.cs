@@ -34,7 +34,7 @@ namespace zaldeZo
                     }
                     catch (Exception)
                     {
-                        if (Interaction.MsgBox("Atención, el fichero " + Path.GetFileNameWithoutExtension(FicheroZip) + " está en uso. Si desea reintentar, cierre la aplicación que lo tiene abierto primero. ¿Desea reintentar?)", MsgBoxStyle.YesNo | MsgBoxStyle.Critical | MsgBoxStyle.Question, "¡Atención") == MsgBoxResult.No)
+                        if (Interaction.MsgBox("Atención, el fichero " + Path.GetFileNameWithoutExtension(FicheroZip) + " está en uso. Si desea reintentar, cierre la aplicación que lo tiene abierto primero. ¿Desea reintentar?)", MsgBoxStyle.YesNo | MsgBoxStyle.Question, "¡Atención") == MsgBoxResult.No)
                             return;
                     }
                 }
@@ -59,6 +59,10 @@ namespace zaldeZo
             catch (Exception ex)
             {
                 Interaction.MsgBox(ex.Message + "\r\n" + ex.StackTrace, MsgBoxStyle.Exclamation, "Error");
+            }
+            finally
+            {
+                zFichero?.Dispose();
             }
         }
 

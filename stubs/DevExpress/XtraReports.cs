@@ -29,7 +29,7 @@ namespace DevExpress.XtraReports.Parameters
 
 namespace DevExpress.XtraReports.UI
 {
-    public class XtraReport
+    public class XtraReport : IDisposable
     {
         private XElement diseño;
         private List<List<string>> filas = new List<List<string>>();
@@ -118,5 +118,7 @@ namespace DevExpress.XtraReports.UI
             }
             using (var flujo = new FileStream(fichero, FileMode.Create)) libro.Write(flujo);
         }
+
+        public void Dispose() { }
     }
 }

@@ -88,6 +88,9 @@ namespace zaldeZo.Tests
             return Texto(ruta);
         }
 
+        /// <summary>Lo que un llamador lee del flujo, desde su posición.</summary>
+        internal static byte[] Bytes(Stream flujo) => new BinaryReader(flujo).ReadBytes((int)flujo.Length);
+
         /// <summary>Un zip con las entradas dadas (nombre, contenido).</summary>
         internal static byte[] Zip(params string[] entradas)
         {

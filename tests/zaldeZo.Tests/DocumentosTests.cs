@@ -45,8 +45,8 @@ namespace zaldeZo.Tests
         {
             var docx = (MemoryStream)Utilidades.Docx.CombinaDocxStream(Ayuda.Tabla(), Plantilla, false);
             Assert.Equal(3, Lee(docx.ToArray()).Parrafos.Length);
-            var pdf = (MemoryStream)Utilidades.Docx.CombinaDocxStream(Ayuda.Tabla(), Plantilla, true);
-            Assert.Equal("Hola Ana de Soria Hola Luis de Lugo Hola Eva de Jaca", Texto(pdf.ToArray()));
+            var pdf = Utilidades.Docx.CombinaDocxStream(Ayuda.Tabla(), Plantilla, true);
+            Assert.Equal("Hola Ana de Soria Hola Luis de Lugo Hola Eva de Jaca", Texto(Ayuda.Bytes(pdf)));
             Stream destino = new MemoryStream();
             Utilidades.Docx.Combinar(new MemoryStream(Plantilla), Ayuda.Tabla(), ref destino, 1, 1, DocumentFormat.OpenXml);
             Assert.Equal(new[] { "Hola Luis de Lugo" }, Lee(((MemoryStream)destino).ToArray()).Parrafos);
@@ -61,7 +61,7 @@ namespace zaldeZo.Tests
             Utilidades.Docx.ExportarApdf(origen, destino);
             var flujo = new MemoryStream();
             Utilidades.Docx.ExportarApdf(new MemoryStream(docx), flujo);
-            foreach (var pdf in new[] { File.ReadAllBytes(destino), Utilidades.Docx.ExportarApdf(new MemoryStream(docx)).ToArray(), flujo.ToArray() })
+            foreach (var pdf in new[] { File.ReadAllBytes(destino), Ayuda.Bytes(Utilidades.Docx.ExportarApdf(new MemoryStream(docx))), flujo.ToArray() })
                 Assert.Equal("Documento Word", Texto(pdf));
         }
 

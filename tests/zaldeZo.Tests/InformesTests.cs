@@ -39,7 +39,7 @@ namespace zaldeZo.Tests
             XtraReport.ExportarAxls(d, Ayuda.Tabla(), xls);
             XtraReport.ExportarAxlsx(d, Ayuda.Tabla(), xlsx);
             XtraReport.ExportarAcsv(d, Ayuda.Tabla(), csv);
-            var salidas = new[] { Ayuda.Texto(pdf), Ayuda.Texto(XtraReport.ExportarAPDF(d, Ayuda.Tabla()).ToArray(), carpeta), File.ReadAllText(csv) }.Select(Palabras)
+            var salidas = new[] { Ayuda.Texto(pdf), Ayuda.Texto(Ayuda.Bytes(XtraReport.ExportarAPDF(d, Ayuda.Tabla())), carpeta), File.ReadAllText(csv) }.Select(Palabras)
                 .Concat(new[] { Hoja(xls), Hoja(xlsx) });
             foreach (var salida in salidas)
                 Assert.Matches("^Listado de clientes " + Regex.Escape(DateTime.Today.ToShortDateString()) + " .* Ana Soria Luis Lugo Eva Jaca Fin$", salida);

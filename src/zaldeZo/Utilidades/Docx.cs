@@ -49,9 +49,15 @@ namespace zaldeZo.Utilidades
                         Debug.WriteLine(DateAndTime.Now.ToString() + " Bloque " + i + " " + regIni + "-" + regFin);
                         miStr = new MemoryStream(Plantilla);
                         System.IO.Stream hlpDestino = docxDestino;
-                        Combinar(miStr, tabla, ref hlpDestino, regIni, regFin, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
-                        docxDestino = (FileStream)hlpDestino;
-                        docxDestino.Close();
+                        try
+                        {
+                            Combinar(miStr, tabla, ref hlpDestino, regIni, regFin, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
+                            docxDestino = (FileStream)hlpDestino;
+                        }
+                        finally
+                        {
+                            docxDestino.Close();
+                        }
                         System.GC.Collect();
                         System.GC.WaitForPendingFinalizers();
                         Debug.WriteLine(DateAndTime.Now.ToString() + " Bloque " + i + " " + regIni + "-" + regFin + " a pdf");                    
@@ -66,6 +72,8 @@ namespace zaldeZo.Utilidades
 
                     var pdfDestino = new MemoryStream();
                     pdfDestino = (MemoryStream)PdfTools.UnePdfsITS(PdfsCombinados);
+                    foreach (string fichero in DocxsCombinados.Concat(PdfsCombinados))
+                        File.Delete(fichero);
                     return pdfDestino.ToArray();
                 }
                 else
@@ -78,10 +86,18 @@ namespace zaldeZo.Utilidades
                     var docxDestino = new FileStream(docxOrigen, FileMode.CreateNew, FileAccess.Write);
                     var miStr = new MemoryStream(Plantilla);
                     System.IO.Stream hlpDestino = docxDestino;
-                    Combinar(miStr, tabla, ref hlpDestino, 0, tabla.Rows.Count, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
-                    docxDestino = (FileStream)hlpDestino;
-                    docxDestino.Close();
-                    return File.ReadAllBytes(docxOrigen);
+                    try
+                    {
+                        Combinar(miStr, tabla, ref hlpDestino, 0, tabla.Rows.Count, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
+                        docxDestino = (FileStream)hlpDestino;
+                    }
+                    finally
+                    {
+                        docxDestino.Close();
+                    }
+                    byte[] docxCombinado = File.ReadAllBytes(docxOrigen);
+                    File.Delete(docxOrigen);
+                    return docxCombinado;
                 }
             }
             catch (Exception ex)
@@ -139,7 +155,7 @@ namespace zaldeZo.Utilidades
             try
             { // 8-08-2017 Se añaden variables a los método mailmerge para obtener unicamente un rango del origen
 
-                var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
+                using var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
                 servidorWord.LoadDocument(Plantilla, Formato);
                 var mergeOpciones = servidorWord.CreateMailMergeOptions();
                 mergeOpciones.FirstRecordIndex = PrimerRegistro;
@@ -176,10 +192,10 @@ namespace zaldeZo.Utilidades
         {
             try
             {
-                var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
+                using var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
                 servidorWord.LoadDocument(FicheroOrigen, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
                 servidorWord.Options.Export.Html.EmbedImages = true;
-                var miStr = new FileStream(FicheroDestino, FileMode.Create, System.IO.FileAccess.Write);
+                using var miStr = new FileStream(FicheroDestino, FileMode.Create, System.IO.FileAccess.Write);
                 servidorWord.ExportToPdf(miStr);
                 miStr.Close();
                 servidorWord.Dispose();
@@ -213,6 +229,7 @@ namespace zaldeZo.Utilidades
                 servidorWord.Dispose();
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
+                miStr.Seek(0L, System.IO.SeekOrigin.Begin);
                 return miStr;
             }
             catch (Exception ex)

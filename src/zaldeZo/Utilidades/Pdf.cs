@@ -20,9 +20,9 @@ namespace zaldeZo.Utilidades
         {
             try
             {
-                var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
-                var fsOrigen = new System.IO.FileStream(DocumentoOrigen, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                var fsDestino = new System.IO.FileStream(PdfDestino, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
+                using var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
+                using var fsOrigen = new System.IO.FileStream(DocumentoOrigen, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                using var fsDestino = new System.IO.FileStream(PdfDestino, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
                 DocumentoApdf(fsOrigen, TipoDocumentoOrigen, fsDestino);
                 fsDestino.Close();
                 fsOrigen.Close();
@@ -43,7 +43,7 @@ namespace zaldeZo.Utilidades
         {
             try
             {
-                var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
+                using var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
                 servidorWord.LoadDocument(DocumentoOrigen, TipoDocumentoOrigen);
 
                 servidorWord.Options.Export.Html.EmbedImages = true;

@@ -35,6 +35,7 @@ namespace zaldeZo
             informe.DataSource = Datos;
             informe.CreateDocument();
             informe.ExportToPdf(FicheroPDF);
+            informe.Dispose();
         }
         public static void ExportarAxls(byte[] Plantilla, object Datos, string Ficheroxls)
         {
@@ -64,6 +65,7 @@ namespace zaldeZo
             informe.DataSource = Datos;
             informe.CreateDocument();
             informe.ExportToXls(Ficheroxls);
+            informe.Dispose();
         }
         public static void ExportarAxlsx(byte[] Plantilla, object Datos, string Ficheroxlsx)
         {
@@ -92,6 +94,7 @@ namespace zaldeZo
             informe.DataSource = Datos;
             informe.CreateDocument();
             informe.ExportToXlsx(Ficheroxlsx);
+            informe.Dispose();
         }
         public static void ExportarAcsv(byte[] Plantilla, object Datos, string Ficherocsv)
         {
@@ -120,6 +123,7 @@ namespace zaldeZo
             informe.DataSource = Datos;
             informe.CreateDocument();
             informe.ExportToCsv(Ficherocsv);
+            informe.Dispose();
         }
 
         public static MemoryStream ExportarAPDF(byte[] Plantilla, object Datos)
@@ -149,6 +153,8 @@ namespace zaldeZo
             informe.CreateDocument();
             MemoryStream Flujo = new MemoryStream();
             informe.ExportToPdf(Flujo);
+            informe.Dispose();
+            Flujo.Seek(0L, SeekOrigin.Begin);
             return Flujo;
         }
     }
