@@ -21,16 +21,15 @@ namespace zaldeZo
             }
             try
             {
-                var  xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                var parametrosFecha = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
                               where p.Name == "Fecha"
                               select p;
-                var Parametro = xx.First();
+                var Parametro = parametrosFecha.First();
                 Parametro.Value = DateTime.Now;
                 Parametro.Visible = false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Exception exx = ex;
             }
             informe.DataSource = Datos;
             informe.CreateDocument();
@@ -50,16 +49,15 @@ namespace zaldeZo
             
             try
             {
-                var xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                var parametrosFecha = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
                          where p.Name == "Fecha"
                          select p;
-                var Parametro = xx.First();
+                var Parametro = parametrosFecha.First();
                 Parametro.Value = DateTime.Now;
                 Parametro.Visible = false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Exception exx = ex;
             }
 
             informe.DataSource = Datos;
@@ -79,16 +77,15 @@ namespace zaldeZo
             }
             try
             {
-                var xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                var parametrosFecha = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
                          where p.Name == "Fecha"
                          select p;
-                var Parametro = xx.First();
+                var Parametro = parametrosFecha.First();
                 Parametro.Value = DateTime.Now;
                 Parametro.Visible = false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Exception exx = ex;
             }
 
             informe.DataSource = Datos;
@@ -108,16 +105,15 @@ namespace zaldeZo
             }
             try
             {
-                var xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                var parametrosFecha = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
                          where p.Name == "Fecha"
                          select p;
-                var Parametro = xx.First();
+                var Parametro = parametrosFecha.First();
                 Parametro.Value = DateTime.Now;
                 Parametro.Visible = false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Exception exx = ex;
             }
 
             informe.DataSource = Datos;
@@ -138,16 +134,15 @@ namespace zaldeZo
             }
             try
             {
-                var xx = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
+                var parametrosFecha = from DevExpress.XtraReports.Parameters.Parameter p in informe.Parameters
                          where p.Name == "Fecha"
                          select p;
-                var Parametro = xx.First();
+                var Parametro = parametrosFecha.First();
                 Parametro.Value = DateTime.Now;
                 Parametro.Visible = false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Exception exx = ex;
             }
             informe.DataSource = Datos;
             informe.CreateDocument();
