@@ -37,22 +37,19 @@ namespace zaldeZo.Utilidades
                         Iteraciones += 1;
                     string[] PdfsCombinados = new string[Iteraciones + 1];
                     string[] DocxsCombinados = new string[Iteraciones + 1];
-                    var miStr = new MemoryStream(Plantilla);
                     // En cada iteracion creamos un documento docx y un pdf
-                    for (int i = 0, loopTo = Iteraciones; i <= loopTo; i++)
+                    for (int i = 0; i <= Iteraciones; i++)
                     {
                         DocxsCombinados[i] = tsl5.Utilidades.ObtieneFicheroAleatorio("docx");
                         PdfsCombinados[i] = tsl5.Utilidades.ObtieneFicheroAleatorio("pdf");
-                        var docxDestino = new FileStream(DocxsCombinados[i], FileMode.CreateNew, FileAccess.Write);
-                        int regIni = System.Convert.ToInt32(i * NumRegBloque);
-                        int regFin = System.Convert.ToInt32(Math.Min(i * NumRegBloque + NumRegBloque - 1, tabla.Rows.Count - 1));
+                        Stream docxDestino = new FileStream(DocxsCombinados[i], FileMode.CreateNew, FileAccess.Write);
+                        int regIni = i * NumRegBloque;
+                        int regFin = Math.Min(i * NumRegBloque + NumRegBloque - 1, tabla.Rows.Count - 1);
                         Debug.WriteLine(DateAndTime.Now.ToString() + " Bloque " + i + " " + regIni + "-" + regFin);
-                        miStr = new MemoryStream(Plantilla);
-                        System.IO.Stream hlpDestino = docxDestino;
+                        var miStr = new MemoryStream(Plantilla);
                         try
                         {
-                            Combinar(miStr, tabla, ref hlpDestino, regIni, regFin, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
-                            docxDestino = (FileStream)hlpDestino;
+                            Combinar(miStr, tabla, ref docxDestino, regIni, regFin, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
                         }
                         finally
                         {
@@ -70,8 +67,7 @@ namespace zaldeZo.Utilidades
 
                     // Para generar el pdf final dentro de un stream se unen todos los pdfs en uno solo y accedemos al contenido
 
-                    var pdfDestino = new MemoryStream();
-                    pdfDestino = (MemoryStream)PdfTools.UnePdfsITS(PdfsCombinados);
+                    var pdfDestino = (MemoryStream)PdfTools.UnePdfsITS(PdfsCombinados);
                     foreach (string fichero in DocxsCombinados.Concat(PdfsCombinados))
                         File.Delete(fichero);
                     return pdfDestino.ToArray();
@@ -83,13 +79,11 @@ namespace zaldeZo.Utilidades
                     do
                         docxOrigen = tsl5.Utilidades.ObtieneFicheroAleatorio("docx");
                     while (System.IO.File.Exists(docxOrigen));
-                    var docxDestino = new FileStream(docxOrigen, FileMode.CreateNew, FileAccess.Write);
+                    Stream docxDestino = new FileStream(docxOrigen, FileMode.CreateNew, FileAccess.Write);
                     var miStr = new MemoryStream(Plantilla);
-                    System.IO.Stream hlpDestino = docxDestino;
                     try
                     {
-                        Combinar(miStr, tabla, ref hlpDestino, 0, tabla.Rows.Count, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
-                        docxDestino = (FileStream)hlpDestino;
+                        Combinar(miStr, tabla, ref docxDestino, 0, tabla.Rows.Count, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
                     }
                     finally
                     {
@@ -118,11 +112,9 @@ namespace zaldeZo.Utilidades
         {
             try
             {
-                var Destino = new System.IO.MemoryStream();
+                System.IO.Stream Destino = new System.IO.MemoryStream();
                 var miStr = new System.IO.MemoryStream(Plantilla);
-                System.IO.Stream hlpDestino = Destino;
-                Combinar(miStr, tabla, ref hlpDestino, 0, tabla.Rows.Count, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
-                Destino = (MemoryStream)hlpDestino;
+                Combinar(miStr, tabla, ref Destino, 0, tabla.Rows.Count, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
                 Destino.Seek(0L, System.IO.SeekOrigin.Begin);
                 if (FormatoPDF)
                     return ExportarApdf(Destino);
@@ -138,7 +130,7 @@ namespace zaldeZo.Utilidades
 
 
 
-        // ' FUNCIONES DE COMBINADO
+        // FUNCIONES DE COMBINADO
 
 
 
@@ -178,7 +170,7 @@ namespace zaldeZo.Utilidades
 
 
 
-        // ' FUNCIONES PARA EXPORTAR A PDF
+        // FUNCIONES PARA EXPORTAR A PDF
 
 
 
@@ -221,11 +213,9 @@ namespace zaldeZo.Utilidades
                 var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
                 servidorWord.LoadDocument(Docx, DevExpress.XtraRichEdit.DocumentFormat.OpenXml);
                 servidorWord.Options.Export.Html.EmbedImages = true;
-                // ' 2017-07-28 Paso de array de bytes a memoryStream
+                // 2017-07-28 Paso de array de bytes a memoryStream
                 var miStr = new System.IO.MemoryStream();
                 servidorWord.ExportToPdf(miStr);
-                var opciones = new DevExpress.XtraPrinting.PdfExportOptions();
-                opciones.Compressed = true;
                 servidorWord.Dispose();
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
