@@ -20,7 +20,6 @@ namespace zaldeZo.Utilidades
         {
             try
             {
-                using var servidorWord = new DevExpress.XtraRichEdit.RichEditDocumentServer();
                 using var fsOrigen = new System.IO.FileStream(DocumentoOrigen, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 using var fsDestino = new System.IO.FileStream(PdfDestino, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
                 DocumentoApdf(fsOrigen, TipoDocumentoOrigen, fsDestino);
