@@ -21,11 +21,11 @@ namespace zaldeZo
         public static void AseguraPDF(string pdfOrigen, string pdfDestino, string ContraseñaUsuario, string ContraseñaPropietario , int Permisos)
         {
             string pdfe_temp = tsl5.Utilidades.ObtieneFicheroAleatorio("pdf");
-            using (FileStream stream2 = new FileStream(pdfe_temp, FileMode.CreateNew, FileAccess.ReadWrite))
+            using (FileStream stream = new FileStream(pdfe_temp, FileMode.CreateNew, FileAccess.ReadWrite))
             {
-                PdfReader reader2 = new PdfReader(pdfOrigen);
-                PdfEncryptor.Encrypt(reader2, stream2, true, ContraseñaUsuario, ContraseñaPropietario, Permisos);
-                reader2.Close();
+                PdfReader reader = new PdfReader(pdfOrigen);
+                PdfEncryptor.Encrypt(reader, stream, true, ContraseñaUsuario, ContraseñaPropietario, Permisos);
+                reader.Close();
             }
             if (System.IO.File.Exists(pdfDestino)) System.IO.File.Delete(pdfDestino);
             System.IO.File.Move(pdfe_temp, pdfDestino);
@@ -81,8 +81,7 @@ namespace zaldeZo
                         bookmarkLength += totalPages;
                     }
 
-                    int iPage = totalPages;
-                    for (int i = 1; i <= iPage; i++)
+                    for (int i = 1; i <= totalPages; i++)
                     {
 
                         importedPage = writer.GetImportedPage(reader, i);
@@ -163,8 +162,7 @@ namespace zaldeZo
                         bookmarkLength += totalPages;
                     }
 
-                    int iPage = totalPages;
-                    for (int i = 1; i <= iPage; i++)
+                    for (int i = 1; i <= totalPages; i++)
                     {
 
                         importedPage = writer.GetImportedPage(reader, i);
@@ -438,15 +436,13 @@ namespace zaldeZo
                 doc.Open();
                 PdfReader reader;
                 int n;
-                int nFicheros = PdfsAUnir.Length - 1;
 
-                for (int f = 0; f <= nFicheros; f++)
+                for (int f = 0; f < PdfsAUnir.Length; f++)
                 {
                     reader = new PdfReader(new RandomAccessFileOrArray(PdfsAUnir[f], true), null);
                     n = reader.NumberOfPages;
-                    int nPaginas = n - 1;
 
-                    for (int page = 0; page <= nPaginas; page++)
+                    for (int page = 0; page < n; page++)
                         pdf.AddPage(pdf.GetImportedPage(reader, page + 1));
                 }
                 doc.Close();
@@ -469,14 +465,12 @@ namespace zaldeZo
                 doc.Open();
                 PdfReader reader;
                 int n;
-                int nFicheros = PdfsAUnir.Count - 1;
-                for (int f = 0; f <= nFicheros; f++)
+                for (int f = 0; f < PdfsAUnir.Count; f++)
                 {
                     reader = new PdfReader(new RandomAccessFileOrArray((PdfsAUnir[f].ToString()), true), null);
                     n = reader.NumberOfPages;
-                    int nPaginas = n - 1;
 
-                    for (int page = 0; page <= nPaginas; page++)
+                    for (int page = 0; page < n; page++)
                         pdf.AddPage(pdf.GetImportedPage(reader, page + 1));
                 }
 
@@ -497,20 +491,18 @@ namespace zaldeZo
                 MemoryStream OutputStream = new MemoryStream();
                 Document doc = new Document();
                 PdfCopy pdf = new PdfCopy(doc, OutputStream);
-                ((PdfWriter)pdf).CloseStream = false;
+                pdf.CloseStream = false;
                 PdfReader.unethicalreading = true;
                 doc.Open();
                 PdfReader reader;
                 int n;
-                int nFicheros = PdfsAUnir.Length - 1;
 
-                for (int f = 0; f <= nFicheros; f++)
+                for (int f = 0; f < PdfsAUnir.Length; f++)
                 {
                     reader = new PdfReader(new RandomAccessFileOrArray((PdfsAUnir[f]), true), null);
                     n = reader.NumberOfPages;
-                    int nPaginas = n - 1;
 
-                    for (int page = 0; page <= nPaginas; page++)
+                    for (int page = 0; page < n; page++)
                         pdf.AddPage(pdf.GetImportedPage(reader, page + 1));
                 }
 
@@ -540,14 +532,12 @@ namespace zaldeZo
                     doc.Open();
                     PdfReader reader;
                     int n;
-                    int nFicheros = PdfsAUnir.Length - 1;
-                    for (int f = 0; f <= nFicheros; f++)
+                    for (int f = 0; f < PdfsAUnir.Length; f++)
                     {
                         reader = new PdfReader(PdfsAUnir[f], null);
                         n = reader.NumberOfPages;
-                        int nPaginas = n - 1;
 
-                        for (int page = 0; page <= nPaginas; page++)
+                        for (int page = 0; page < n; page++)
                             pdf.AddPage(pdf.GetImportedPage(reader, page + 1));
                     }
 
@@ -571,14 +561,12 @@ namespace zaldeZo
                 doc.Open();
                 PdfReader reader;
                 int n;
-                int nFicheros = PdfsAUnir.Length - 1;
-                for (int f = 0; f <= nFicheros; f++)
+                for (int f = 0; f < PdfsAUnir.Length; f++)
                 {
                     reader = new PdfReader(PdfsAUnir[f], null);
                     n = reader.NumberOfPages;
-                    int nPaginas = n - 1;
 
-                    for (int page = 0; page <= nPaginas; page++)
+                    for (int page = 0; page < n; page++)
                         pdf.AddPage(pdf.GetImportedPage(reader, page + 1));
                 }
 
@@ -602,13 +590,11 @@ namespace zaldeZo
                 doc.Open();
                 PdfReader reader;
                 int n;
-                int nFicheros = PdfsAUnir.Length - 1;
-                for (int f = 0; f <= nFicheros; f++)
+                for (int f = 0; f < PdfsAUnir.Length; f++)
                 {
                     reader = new PdfReader(PdfsAUnir[f], null);
                     n = reader.NumberOfPages;
-                    int nPaginas = n - 1;
-                    for (int page = 0; page <= nPaginas; page++)
+                    for (int page = 0; page < n; page++)
                         pdf.AddPage(pdf.GetImportedPage(reader, page + 1));
                 }
 
@@ -636,7 +622,6 @@ namespace zaldeZo
                 PdfReader.unethicalreading = true;
                 doc.Open();
                 PdfReader reader = new PdfReader(new RandomAccessFileOrArray(PdfOrigen, true), null);
-                int n = reader.NumberOfPages;
                 for (int page = PaginaInicio; page <= PaginaFin; page++)
                 {
                     pdf.AddPage(pdf.GetImportedPage(reader, page));
@@ -752,13 +737,13 @@ namespace zaldeZo
         {
             try
             {
-                System.IO.MemoryStream[] OutputStream = new MemoryStream[Valores.Rows.Count - 1 + 1];
+                System.IO.MemoryStream[] OutputStream = new MemoryStream[Valores.Rows.Count];
                 int i, j;
                 for (i = 0; i <= Valores.Rows.Count - 1; i++)
                 {
                     PdfReader reader = new PdfReader(PdfOrigen);
-                    System.IO.MemoryStream m1 = new MemoryStream();
-                    PdfStamper stamper = new PdfStamper(reader, m1);
+                    System.IO.MemoryStream Destino = new MemoryStream();
+                    PdfStamper stamper = new PdfStamper(reader, Destino);
                     AcroFields formFields = stamper.AcroFields;
                     for (j = 0; j <= Valores.Columns.Count - 1; j++)
                     {
@@ -773,7 +758,7 @@ namespace zaldeZo
 
                     stamper.FormFlattening = Aplanar;
                     stamper.Close();
-                    OutputStream[i] = new MemoryStream(m1.ToArray());
+                    OutputStream[i] = new MemoryStream(Destino.ToArray());
                 }
 
                 if (Valores.Rows.Count == 1)
@@ -840,10 +825,8 @@ namespace zaldeZo
                     stamper.MoreInfo = new Dictionary<string, string>();
                 }
 
-                DictionaryEntry Actual;
-                foreach (DictionaryEntry currentElement in Valores)
+                foreach (DictionaryEntry Actual in Valores)
                 {
-                    Actual = currentElement;
                     stamper.MoreInfo.Add(Convert.ToString(Actual.Key), Convert.ToString(Actual.Value));
                 }
                 stamper.Close();
@@ -874,10 +857,8 @@ namespace zaldeZo
                     stamper.MoreInfo = new Dictionary<string, string>();
                 }
 
-                DictionaryEntry Actual;
-                foreach (DictionaryEntry currentElement in Valores)
+                foreach (DictionaryEntry Actual in Valores)
                 {
-                    Actual = currentElement;
                     stamper.MoreInfo.Add(Convert.ToString(Actual.Key), Convert.ToString(Actual.Value));
                 }
 
@@ -960,7 +941,7 @@ namespace zaldeZo
                 {
                     break;
                 }
-                linea = Convert.ToString(tsl5.Extensiones.StringExtensions.ConvierteDeRoman8AWindows(linea));
+                linea = tsl5.Extensiones.StringExtensions.ConvierteDeRoman8AWindows(linea);
                 texto = "";
                 nLinea += 1;
                 if (nLinea % 2 == 1 || linea.Length > 0)
@@ -1053,9 +1034,9 @@ namespace zaldeZo
                     //Creamos un nuevo RSACryptoServiceProvider basado  en los datos exportados desde la clave actual.
                     System.Security.Cryptography.CspParameters cspParams = new System.Security.Cryptography.CspParameters();
                     cspParams.KeyContainerName = "JALBEREN-" + System.Guid.NewGuid().ToString();
-                    System.Security.Cryptography.RSACryptoServiceProvider rsaParameters = new System.Security.Cryptography.RSACryptoServiceProvider(cspParams);
-                    rsaParameters.ImportParameters(PrivateKey.ExportParameters(true));
-                    cert.PrivateKey = rsaParameters;
+                    System.Security.Cryptography.RSACryptoServiceProvider rsaProvider = new System.Security.Cryptography.RSACryptoServiceProvider(cspParams);
+                    rsaProvider.ImportParameters(PrivateKey.ExportParameters(true));
+                    cert.PrivateKey = rsaProvider;
                 }
                 //create the signature */
                 PdfReader reader = new PdfReader(PdfOrigen);
